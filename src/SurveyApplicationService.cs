@@ -38,7 +38,7 @@ namespace VallaLio.Business.Survey.Service.SurveyContext
         {
             try
             {
-                return SurveyAdapter.MapToDto(new SurveyService(GetContext()).UpdateSurvey(surveyInfo));
+                return SurveyAdapter.AdaptToSurveyDto(new SurveyService(GetContext()).UpdateSurvey(surveyInfo));
             }
             catch (BusinessRulesException ex)
             {
