@@ -40,12 +40,9 @@ namespace VallaLio.Business.Survey.Service.SurveyContext
             {
                 return SurveyAdapter.AdaptToSurveyDto(new SurveyService(GetContext()).UpdateSurvey(surveyInfo));
             }
-            catch (BusinessRulesException ex)
+            catch (BusinessRulesException)
             {
-                // The business-rule exception is rethrown as a plain Exception that carries only
-                // the message. The original type, inner exception and stack trace are lost to
-                // callers.
-                throw new Exception(ex.Message);
+                throw;
             }
         }
 

@@ -3,6 +3,7 @@
 #:property PublishAot=false
 using VallaLio.Business.Survey.Service.SurveyContext;
 using VallaLio.Seed.NLayer.Data;
+using VallaLio.Seed.NLayer.ExceptionHandling;
 using Xunit;
 
 public class SurveyApplicationServiceTests
@@ -16,7 +17,7 @@ public class SurveyApplicationServiceTests
         var a = service.AddSurvey(new(0, "", true));
         service.AddSurvey(new(0, name));
         service.UpdateSurvey(a with { Name = name });
-        Assert.Equal("Survey not found.", Assert.Throws<Exception>(() => service.UpdateSurvey(new(0, ""))).Message);
+        Assert.Equal("Survey not found.", Assert.Throws<BusinessRulesException>(() => service.UpdateSurvey(new(0, ""))).Message);
         Assert.True(service.ActivateSurvey(a) && !service.ActivateSurvey(a));
         Assert.Equal(new(a.Id, name, true), service.GetSurvey(a.Id));
         FilterInfo named = new() { ["Name"] = name };
