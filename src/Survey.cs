@@ -58,7 +58,8 @@ namespace VallaLio.Business.Survey.Domain.SurveyContext
 
         public Survey GetSurvey(int surveyId) => context.Set<Survey>().Find(surveyId);
 
-        public int CountSurvey(FilterInfo filterInfo) => this.QuerySurvey(0, int.MaxValue, null, filterInfo).Count();
+        public int CountSurvey(FilterInfo filterInfo, string userId) => this.QuerySurvey(0, int.MaxValue, null, filterInfo).Count(
+            s => userId == null || context.Set<SurveyConsumerDto>().Any(c => c.SurveyId == s.Id && c.UserId == userId));
 
         public SurveyResponseDto AnswerSurvey(SurveyResponseDto surveyResponse) => SurveyResponseAdapter.AdaptToSurveyResponseDto(
             this.Save(new SurveyResponse(0, surveyResponse.SurveyId, surveyResponse.Answers)));

@@ -68,12 +68,9 @@ namespace VallaLio.Business.Survey.Service.SurveyContext
             return SurveyAdapter.AdaptToSurveyDto(new SurveyService(GetContext()).GetSurvey(surveyId));
         }
 
-        /// <summary>
-        /// The userId argument is never passed on, so the count does not depend on it.
-        /// </summary>
         public int CountSurvey(FilterInfo filterInfo, string userId=null)
         {
-            return new SurveyService(GetContext()).CountSurvey(filterInfo);
+            return new SurveyService(GetContext()).CountSurvey(filterInfo, userId);
         }
 
         public SurveyResponseDto AnswerSurvey(SurveyResponseContext.SurveyResponseDto surveyResponse)
