@@ -108,7 +108,7 @@ namespace VallaLio.Business.Survey.Service.SurveyContext
     public static class SurveyAdapter
     {
         public static SurveyDto AdaptToSurveyDto(Domain.SurveyContext.Survey survey) =>
-            new(survey.Id, survey.Name, survey.IsActive);
+            survey == null ? null : new(survey.Id, survey.Name, survey.IsActive);
     }
 }
 
@@ -119,7 +119,7 @@ namespace VallaLio.Business.Survey.Service.SurveyResponseContext
     public static class SurveyResponseAdapter
     {
         public static SurveyResponseDto AdaptToSurveyResponseDto(SurveyResponse surveyResponse) =>
-            new(surveyResponse.Id, surveyResponse.SurveyId, surveyResponse.Answers);
+            surveyResponse == null ? null : new(surveyResponse.Id, surveyResponse.SurveyId, surveyResponse.Answers);
     }
 }
 

@@ -20,6 +20,7 @@ public class SurveyApplicationServiceTests
         Assert.Equal("Survey not found.", Assert.Throws<BusinessRulesException>(() => service.UpdateSurvey(new(0, ""))).Message);
         Assert.True(service.ActivateSurvey(a) && !service.ActivateSurvey(a));
         Assert.Equal(new(a.Id, name, true), service.GetSurvey(a.Id));
+        Assert.Null(service.GetSurvey(0));
         FilterInfo named = new() { ["Name"] = name };
         Assert.Equal(2, service.CountSurvey(named));
         Assert.False(service.QuerySurvey(0, 1, [new SortInfo("IsActive")], named).Single().IsActive);
@@ -33,6 +34,7 @@ public class SurveyApplicationServiceTests
         var first = service.AnswerSurvey(new(0, surveyId, "yes"));
         service.AnswerSurvey(new(0, surveyId, "no"));
         Assert.Equal(first, new SurveyApplicationService().GetSurveyResponse(first.Id));
+        Assert.Null(service.GetSurveyResponse(0));
         Assert.Equal([first], service.QuerySurveyResponse(1, 1, [new SortInfo("Id", true)], new() { ["SurveyId"] = surveyId }));
     }
 
