@@ -14,17 +14,17 @@ public class SurveyApplicationServiceTests
     public void Surveys()
     {
         var name = $"{Guid.NewGuid()}";
-        var a = service.AddSurvey(new(0, "", true));
+        var survey = service.AddSurvey(new(0, "", true));
         service.AddSurvey(new(0, name));
-        service.UpdateSurvey(a with { Name = name });
+        service.UpdateSurvey(survey with { Name = name });
         Assert.Equal("Survey not found.", Assert.Throws<BusinessRulesException>(() => service.UpdateSurvey(new(0, ""))).Message);
-        Assert.True(service.ActivateSurvey(a) && !service.ActivateSurvey(a));
-        Assert.Equal(new(a.Id, name, true), service.GetSurvey(a.Id));
+        Assert.True(service.ActivateSurvey(survey) && !service.ActivateSurvey(survey));
+        Assert.Equal(new(survey.Id, name, true), service.GetSurvey(survey.Id));
         Assert.Null(service.GetSurvey(0));
         FilterInfo named = new() { ["Name"] = name };
         Assert.Equal(2, service.CountSurvey(named));
         Assert.False(service.QuerySurvey(0, 1, [new SortInfo("IsActive")], named).Single().IsActive);
-        Assert.True(service.DeactivateSurvey(a) && !service.DeactivateSurvey(new(0, "")));
+        Assert.True(service.DeactivateSurvey(survey) && !service.DeactivateSurvey(new(0, "")));
     }
 
     [Fact]
